@@ -1,0 +1,70 @@
+using System;
+
+namespace Norrano.EasyTune.GraphicsCard.Utilities
+{
+    internal static class ConvertNumeric
+    {
+        /// <summary>
+        /// Turns a display value into its stored integer: value × precision, rounded by
+        /// Convert.ToInt32. For example, 1.25 with precision 100 gives 125.
+        /// </summary>
+        public static int ToSavingFormat(float sourceValue, float precision)
+        {
+            int savingValue = 0;
+            float inputValue = 0.0f;
+            float inputPrecision = 0.0f;
+            float differenceValue = 0.0f;
+
+            if (0 == sourceValue)
+            {
+                return savingValue;
+            }
+
+            // A zero precision just rounds the value without scaling it.
+            if (0.0f == precision)
+            {
+                savingValue = Convert.ToInt32(sourceValue);
+                return savingValue;
+            }            
+
+            inputValue = sourceValue;
+            inputPrecision = precision;
+
+            differenceValue = inputValue * inputPrecision;
+            savingValue = Convert.ToInt32(differenceValue);
+
+            return savingValue;
+        }
+
+        /// <summary>
+        /// The inverse of ToSavingFormat: stored / precision. For example, 125 with precision 100
+        /// gives 1.25.
+        /// </summary>
+        public static float ToDisplayFormat(float sourceValue, float precision)
+        {
+            float inputValue = 0;
+            float inputPrecision = 0;
+            float returnValue = 0.0f;
+
+            if (0 == sourceValue)
+            {
+                return returnValue;
+            }
+
+            // A zero precision rounds the value instead of dividing by zero.
+            if (0.0f == precision)
+            {
+                returnValue = Convert.ToInt32(sourceValue);
+                return returnValue;
+            }            
+
+            inputValue = sourceValue;
+            inputPrecision = precision;
+
+            returnValue = inputValue / inputPrecision;
+
+            return returnValue;
+        }
+
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+
+namespace Norrano.EasyTune.GraphicsCard.Utilities
+{
+    public static class ConvertTemperature
+    {
+        public static string CelsiusUnit
+        {
+            get
+            {
+                return "℃";
+            }
+        }
+
+        public static string FahrenheitUnit
+        {
+            get
+            {
+                return "℉";
+            }
+        }
+
+        /// <summary>
+        /// Any text other than the Celsius sign, including null, counts as not Celsius.
+        /// </summary>
+        public static bool IsCelsiusUnit(string temperatureUnit)
+        {
+            if (0 == String.Compare(temperatureUnit, CelsiusUnit))
+            {
+                return true;
+            }
+            else
+            {                
+                return false;
+            }                
+        }
+
+        /// <summary>
+        /// For example, 100 °C gives 212 °F.
+        /// </summary>
+        public static double ToFahrenheit(double celsius)
+        {
+            double convertFahrenheit = (1.8 * celsius) + 32;
+            return convertFahrenheit;
+        }
+
+        /// <summary>
+        /// The inverse of ToFahrenheit. For example, 212 °F gives 100 °C.
+        /// </summary>
+        public static double ConvertFahrenheitToCelsius(double fahrenheit)
+        {
+            double convertCelsius = (5.0 / 9.0) * (fahrenheit - 32);
+            return convertCelsius;
+        }
+
+    }
+}

@@ -1,0 +1,45 @@
+using Norrano.SystemManagement;
+using Norrano.GraphicsCard.Common.Preferences;
+using System.IO;
+using System.Diagnostics;
+
+
+namespace gpuinit
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            string processPath = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
+            string currentRunPath = System.IO.Path.GetDirectoryName(processPath);
+            // Relative paths then resolve against this executable's folder, however the helper was
+            // launched.
+            System.IO.Directory.SetCurrentDirectory(currentRunPath);
+
+            string gpuroPath = Path.Combine(currentRunPath, "gpuro.exe");
+
+            AppRunOnce appRunOnce = new AppRunOnce();
+            // Runs on every launch, before the preference check, so gpuro.exe is registered even
+            // when overclocking is disabled.
+            appRunOnce.Write("V-Tuner", gpuroPath);
+
+            MainPreference mainPreference = new MainPreference();
+            if (false == mainPreference.IsEnable(MainPreferenceFeatures.Overclocking))
+            {
+                return;
+            }
+
+            // The variable is reused; from here it holds the tuning application's path.
+            gpuroPath = Path.Combine(currentRunPath, "vTuner.exe");
+            ProcessStartInfo startInfo = new ProcessStartInfo();
+            startInfo.FileName = gpuroPath;
+            startInfo.CreateNoWindow = true;
+            startInfo.UseShellExecute = true;
+            startInfo.WindowStyle = ProcessWindowStyle.Normal;
+            Process proc = new Process();
+            proc.StartInfo = startInfo;
+            // Not awaited, so the helper exits while vTuner keeps running.
+            proc.Start();
+        }
+    }
+}
