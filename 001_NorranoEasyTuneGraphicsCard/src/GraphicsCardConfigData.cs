@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using Norrano.Utility;
 using Norrano.EasyTune.GraphicsCard.Nvidia;
-using Norrano.EasyTune.GraphicsCard.Radeon;
-using ADLPerformanceActivity = Norrano.EasyTune.GraphicsCard.Radeon.ADLPerformanceActivity;
 
 namespace Norrano.EasyTune.GraphicsCard
 {

@@ -2,7 +2,6 @@ using System;
 using System.Xml.XPath;
 using Norrano.EasyTune.GraphicsCard.Nvidia;
 using Norrano.MultiLanguage;
-using Norrano.Utility;
 
 namespace Norrano.EasyTune.GraphicsCard.Language
 {

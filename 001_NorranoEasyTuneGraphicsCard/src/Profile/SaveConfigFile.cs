@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using Norrano.EasyTune.GraphicsCard.Profile;
-using Norrano.Utility;
 using IOPath = System.IO.Path;
 using System.IO;
 using System.Reflection;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Norrano.EasyTune.GraphicsCard.Preference;
-using Norrano.Utilities;
 
 namespace Norrano.EasyTune.GraphicsCard.Utilities
 {
@@ -214,11 +213,11 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
             }
             else
             {
-                destinationData.DefaultValue = Convert.ToSingle(UnitConverter.CelsiusToFahrenheit((double)sourceData.Default));
-                destinationData.CurrentValue = Convert.ToSingle(UnitConverter.CelsiusToFahrenheit((double)sourceData.Current));
+                destinationData.DefaultValue = Convert.ToSingle(ConvertTemperature.ToFahrenheit((double)sourceData.Default));
+                destinationData.CurrentValue = Convert.ToSingle(ConvertTemperature.ToFahrenheit((double)sourceData.Current));
                 destinationData.ActiveValue = destinationData.CurrentValue;
-                destinationData.Range.Maximum = Convert.ToSingle(UnitConverter.CelsiusToFahrenheit((double)sourceData.Maximum));
-                destinationData.Range.Minimum = Convert.ToSingle(UnitConverter.CelsiusToFahrenheit((double)sourceData.Minimum));
+                destinationData.Range.Maximum = Convert.ToSingle(ConvertTemperature.ToFahrenheit((double)sourceData.Maximum));
+                destinationData.Range.Minimum = Convert.ToSingle(ConvertTemperature.ToFahrenheit((double)sourceData.Minimum));
                 // The step is a fixed 5 °F rather than a conversion of the Celsius step. For
                 // example, 60–90 °C becomes 140–194 °F, giving 140, 145 … 190.
                 destinationData.Range.Step = 5;
