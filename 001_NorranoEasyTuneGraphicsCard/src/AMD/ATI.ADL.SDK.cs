@@ -123,6 +123,27 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
     }
 
     /// <summary>
+    /// The display ID is 4 ints inline, then 1 int, 2 × 256 Ansi bytes and 5 ints: 10 ints plus
+    /// 512 bytes, 552 bytes.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+    internal struct ADLDisplayInfo
+    {
+        internal ADLDisplayID DisplayID;
+        internal int DisplayControllerIndex;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+        internal string DisplayName;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+        internal string DisplayManufacturerName;
+        internal int DisplayType;
+        internal int DisplayOutputType;
+        internal int DisplayConnector;
+        internal int DisplayInfoMask;
+        // Bit 0: connected, bit 1: mapped.
+        internal int DisplayInfoValue;
+    }
+
+    /// <summary>
     /// CharSet has no effect here since there are no string fields. The layout is 6 ints, 24 bytes.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -396,6 +417,24 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
         /// </summary>
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
         internal ADLODPerformanceLevel[] aLevels;
+    }
+
+    /// <summary>
+    /// Ten ints, 40 bytes. Clocks are in units of 10 kHz.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    internal struct ADLPMActivity
+    {
+        internal int Size;
+        internal int EngineClock;
+        internal int MemoryClock;
+        internal int Vddc;
+        internal int ActivityPercent;
+        internal int CurrentPerformanceLevel;
+        internal int CurrentBusSpeed;
+        internal int CurrentBusLanes;
+        internal int MaximumBusLanes;
+        internal int Reserved;
     }
 
     [StructLayout(LayoutKind.Sequential)]
