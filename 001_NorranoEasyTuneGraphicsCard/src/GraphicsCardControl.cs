@@ -34,7 +34,8 @@ namespace Norrano.EasyTune.GraphicsCard
         }
 
         /// <summary>
-        /// Only validates the list and empties it. No hardware objects are added here.
+        /// Empties the list, then fills it with the AMD objects and then the NVIDIA objects that
+        /// the other two overloads build. A null list, or no card found, leaves it unchanged.
         /// </summary>
         public void GetObjects(ref List<GraphicsHardware> pGraphicsHardwares)
         {
@@ -57,6 +58,13 @@ namespace Norrano.EasyTune.GraphicsCard
             {
                 pGraphicsHardwares.Clear();
             }
+
+            var amdRadeonGpus = new List<AmdRadeonGpu>();
+            var nvidiaGpus = new List<NvidiaGpu>();
+            GetObjects(ref amdRadeonGpus);
+            GetObjects(ref nvidiaGpus);
+            pGraphicsHardwares.AddRange(amdRadeonGpus);
+            pGraphicsHardwares.AddRange(nvidiaGpus);
         }
 
         public void Dispose()
