@@ -8,8 +8,9 @@
  * Units: clocks in kHz (precision 1000 to MHz), voltages in microvolts (voltage precision 1000 to
  * mV), cooler level, power limits and utilization in percent, temperatures in degrees Celsius.
  *
- * The library hands out one instance. NvCreateInstance returns it and counts the users;
- * NvDisposeInstance drops one; when the last one goes, the cards return to their defaults.
+ * The library hands out one instance. NvCreateInstance returns it and counts the users,
+ * NvDisposeInstance drops one; once none is left, calls with it fail and the next
+ * NvCreateInstance starts the cards again from their defaults.
  */
 #include <string.h>
 
