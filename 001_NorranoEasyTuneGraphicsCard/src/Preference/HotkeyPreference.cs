@@ -473,7 +473,8 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
         }
 
         /// <summary>
-        /// Builds the WQL key path. On a 64-bit OS it always points under Wow6432Node, e.g.
+        /// Builds the WQL key path. Only a 32-bit process on a 64-bit OS, whose HKLM\SOFTWARE writes
+        /// are redirected, watches under Wow6432Node, e.g.
         /// "SOFTWARE\\Wow6432Node\\NORRANO\\V-TUNER\\HotkeySetting" in the query text.
         /// </summary>
         private void RetrieveRegistrySubkeyPath(out string pSubkeyPath)
@@ -481,7 +482,7 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
             pSubkeyPath = string.Empty;
 
             string subkey = string.Empty;
-            if (!System.Environment.Is64BitOperatingSystem)
+            if (!System.Environment.Is64BitOperatingSystem || System.Environment.Is64BitProcess)
             {
                 subkey = string.Format("{0}\\\\{1}\\\\{2}", WQL_REG_SUBKEY_ROOT_COMPANY, REG_SUBKEY_DEFAULT_ROOT_FOLDER, REG_SUBKEY_FOLDER);
             }
