@@ -1,5 +1,5 @@
 using Norrano.SystemManagement;
-using Norrano.GraphicsCard.Common.Preferences;
+using Norrano.EasyTune.GraphicsCard.Preference;
 using System.IO;
 using System.Diagnostics;
 
@@ -10,7 +10,7 @@ namespace gpuinit
     {
         static void Main(string[] args)
         {
-            string processPath = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
+            string processPath = System.Reflection.Assembly.GetEntryAssembly().Location;
             string currentRunPath = System.IO.Path.GetDirectoryName(processPath);
             // Relative paths then resolve against this executable's folder, however the helper was
             // launched.
@@ -24,7 +24,7 @@ namespace gpuinit
             appRunOnce.Write("V-Tuner", gpuroPath);
 
             MainPreference mainPreference = new MainPreference();
-            if (false == mainPreference.IsEnable(MainPreferenceFeatures.Overclocking))
+            if (false == mainPreference.IsEnable(MainPreferenceFeature.Overclocking))
             {
                 return;
             }

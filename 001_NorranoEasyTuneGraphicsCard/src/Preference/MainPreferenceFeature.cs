@@ -1,8 +1,8 @@
 namespace Norrano.EasyTune.GraphicsCard.Preference
 {
     /// <summary>
-    /// Explicit values form two groups: 0 to 3 for vTuner and 4 to 5 for HW Monitor. Each entry
-    /// keeps its own number.
+    /// Explicit values form three groups: 0 to 3 for vTuner, 4 to 5 for HW Monitor and 6 for
+    /// Overclocking, which gpuinit reads. Each entry keeps its own number.
     /// </summary>
     public enum MainPreferenceFeature : int
     {
@@ -28,8 +28,15 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
         hwMonitorAutoStart = 4,
 
         // HW Monitor Minimiz
-        hwMonitorMinimize = 5
+        hwMonitorMinimize = 5,
 
         #endregion HW Monitor
+
+        #region Overclocking
+
+        // Start vTuner at start-up (gpuinit)
+        Overclocking = 6
+
+        #endregion Overclocking
     }
 }
