@@ -25,7 +25,7 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
         /// </summary>
         public static bool IsCelsiusUnit(string temperatureUnit)
         {
-            if (0 == String.Compare(temperatureUnit, CelsiusUnit))
+            if (0 == String.Compare(temperatureUnit, CelsiusUnit, StringComparison.Ordinal))
             {
                 return true;
             }
