@@ -18,6 +18,12 @@ namespace Norrano.Tests
     /// </summary>
     public class AmdTests
     {
+        // As in NvidiaTests: the first card search binds the libraries, from a folder without them.
+        public AmdTests()
+        {
+            Environment.CurrentDirectory = Path.GetTempPath();
+        }
+
         private static List<AmdRadeonGpu> Cards()
         {
             var cards = new List<AmdRadeonGpu>();

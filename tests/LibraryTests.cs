@@ -159,6 +159,11 @@ namespace Norrano.Tests
 
     public class LookupAndHelperTests
     {
+        public LookupAndHelperTests()
+        {
+            Environment.CurrentDirectory = Path.GetTempPath();
+        }
+
         [Fact]
         public void IndexOfCards()
         {

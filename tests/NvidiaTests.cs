@@ -19,9 +19,9 @@ public class NvidiaTests
 
     public NvidiaTests()
     {
-        // The library is bound from a dynamic assembly, which Mono looks up from the working
-        // directory: the output folder, where the build puts IxtelioGpuLib.so.
-        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+        // The library is bound beside the assembly, whatever the working directory: one that
+        // does not hold it.
+        Environment.CurrentDirectory = Path.GetTempPath();
     }
 
     // The control is disposed before the card is used: its Dispose creates and disposes an

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using Norrano.EasyTune.GraphicsCard;
 using Norrano.EasyTune.GraphicsCard.AMD;
 using Norrano.EasyTune.GraphicsCard.Nvidia;
@@ -17,10 +15,6 @@ namespace GraphicsCardExample
     {
         static void Main(string[] args)
         {
-            // As gpuinit does: the NVIDIA library is bound at run time and found from the working
-            // directory, so work from the folder that holds it.
-            Directory.SetCurrentDirectory(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location));
-
             using (var control = new GraphicsCardControl())
             {
                 Console.WriteLine("Supported: {0}, AMD cards: {1}, NVIDIA cards: {2}", control.Supported, control.AmdGpuCount, control.NvidiaGpuCount);

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.InteropServices;
@@ -9,9 +10,8 @@ namespace Norrano.EasyTune.GraphicsCard.Nvidia
     /// <summary>
     /// Binds a delegate type to a native export named at run time. Each call emits one static
     /// P/Invoke method, with the delegate's signature, into a dynamic assembly and returns a
-    /// delegate over it. Such a method is looked up by the loader like any P/Invoke whose library
-    /// name has no folder, so the library must be found from the working directory or the
-    /// loader's paths.
+    /// delegate over it. The library is bound by its full path when it sits beside this assembly,
+    /// as the loader finds it on Windows whatever the working directory; else by its bare name.
     /// </summary>
     internal static class PInvokeDelegateFactory
     {
@@ -44,6 +44,7 @@ namespace Norrano.EasyTune.GraphicsCard.Nvidia
             ParameterBuilder            parameterBuilder;
             CustomAttributeBuilder      marshalAs;
             Type                        createdType;
+            string                      libraryPath         = Path.Combine(Path.GetDirectoryName(typeof(PInvokeDelegateFactory).Assembly.Location), dllImport.Value);
 
             for (int i = 0; i < parameters.Length; i++)
             {
@@ -64,7 +65,7 @@ namespace Norrano.EasyTune.GraphicsCard.Nvidia
             }
 
             methodBuilder = typeBuilder.DefinePInvokeMethod(entryPoint,
-                                                            dllImport.Value,
+                                                            File.Exists(libraryPath) ? libraryPath : dllImport.Value,
                                                             entryPoint,
                                                             MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.PinvokeImpl | MethodAttributes.HideBySig,
                                                             CallingConventions.Standard,
