@@ -161,10 +161,29 @@ namespace Norrano.Tests
             Assert.Equal(before.MemoryClock.Current, after.MemoryClock.Current);
         }
 
-        [Fact]
-        public void IsPowerControlSupported_OnTheOverdrive5Card()
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]
+        public void IsPowerControlSupported_AsksTheCardsOverdriveVersion(int card)
         {
-            Assert.True(Cards()[0].IsPowerControlSupported());
+            Assert.True(Cards()[card].IsPowerControlSupported());
+        }
+
+        // The Overdrive 5 card driven through the Overdrive 6 calls, which it answers as not supported.
+        private class Overdrive6CallsOnOverdrive5Card : AmdRadeonGpu
+        {
+            public Overdrive6CallsOnOverdrive5Card() : base("AMD Radeon HD 6900 Series", 0, 3, 0, 0)
+            {
+                OverdriveVersion = 6;
+            }
+        }
+
+        [Fact]
+        public void SetClock_NotSupported_Throws()
+        {
+            var gpu = new Overdrive6CallsOnOverdrive5Card();
+
+            Assert.Throws<InvalidOperationException>(() => gpu.SetClock(880f, 1375f));
         }
 
         [Theory]

@@ -352,10 +352,9 @@ int ADL_Overdrive5_ODPerformanceLevels_Set(int iAdapterIndex, ADLODPerformanceLe
     return ADL_OK;
 }
 
-/* The power control caps query answers on a card of either Overdrive version. */
 int ADL_Overdrive5_PowerControl_Caps(int iAdapterIndex, int *lpSupported)
 {
-    CARD(0);
+    CARD(5);
     *lpSupported = (c->power.iMaxValue > c->power.iMinValue);
     return ADL_OK;
 }

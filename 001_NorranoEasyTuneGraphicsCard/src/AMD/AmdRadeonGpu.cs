@@ -326,14 +326,15 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 
 			statusCode												= this.UpdateClockEx(	engineClock, memoryClock);
 
-			// Only ADL_ERR_INVALID_PARAM becomes an ArgumentException. Every other failure returns
-			// normally, including ADL_ERR_NOT_SUPPORTED and the -1 from the Overdrive 6 path.
+			// ADL_ERR_INVALID_PARAM becomes an ArgumentException. Every other failure, including
+			// ADL_ERR_NOT_SUPPORTED and the -1 from the Overdrive 6 path, an InvalidOperationException.
 			if (AmdAdlStatusCodes.ADL_OK != statusCode)
 			{
 				if (AmdAdlStatusCodes.ADL_ERR_INVALID_PARAM == statusCode)
 				{
 					throw new ArgumentException();
 				}
+				throw new InvalidOperationException();
 			}
 
 		}
@@ -592,8 +593,11 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 
 			#endregion
 
-			// This check always uses the Overdrive 5 call, whatever OverdriveVersion holds.
-			statusCode										= ADL.ADL_Overdrive5_PowerControl_Caps(	this.AdapterIndex,
+			// Like the dispatchers, only OverdriveVersion 6 uses the Overdrive 6 call.
+			statusCode										= (6 == this.OverdriveVersion) ?
+																ADL.ADL_Overdrive6_PowerControl_Caps(	this.AdapterIndex,
+																						ref	overdriveParameterCode) :
+																ADL.ADL_Overdrive5_PowerControl_Caps(	this.AdapterIndex,
 																						ref	overdriveParameterCode);
 
 			if (AmdAdlStatusCodes.ADL_OK != statusCode)
@@ -938,9 +942,15 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 				GraphicsParameterRange						memoryClockRange						= new GraphicsParameterRange();
 				GraphicsParameterRange						vddcMemory								= new GraphicsParameterRange();
 
-				this.RetrieveODParameters(	ref engineClockRange, 
-											ref memoryClockRange, 
-											ref vddcMemory);
+				statusCode									= this.RetrieveODParameters(	ref engineClockRange, 
+																							ref memoryClockRange, 
+																							ref vddcMemory);
+
+				// On failure the ODClockInfo limits stay, rather than the zeroed ranges.
+				if (AmdAdlStatusCodes.ADL_OK != statusCode)
+				{
+					return statusCode;
+				}
 
 				this.AssignValue(	ref engineClockRange,
 									ref memoryClockRange,
@@ -2116,7 +2126,7 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 			{
 				pFanSpeedType							= FanSpeedType.Percent;
 			}
-			else if (1 == (fanSpeedInfo.Flags & 1))
+			else if (2 == speedTypeOptions)
 			{
 				pFanSpeedType							= FanSpeedType.RPM;
 			}
@@ -2366,10 +2376,10 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 				return statusCode;
 			}
 
-			// Zero levels returns ADL_OK with nothing changed, so a caller sees success although
-			// no clock was written.
+			// Zero levels leave no clock to write, which is reported as not supported.
 			if (0 == overdriveParameters.iNumberOfPerformanceLevels)
 			{
+				statusCode								= AmdAdlStatusCodes.ADL_ERR_NOT_SUPPORTED;
 				return statusCode;
 			}
 
@@ -3188,7 +3198,7 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 			if (2 != od6Capabilities.iNumberOfPerformanceLevels)
 			{
 				// Any count other than two is rejected with -1, a value not taken from
-				// AmdAdlStatusCodes. SetClock raises no exception for it.
+				// AmdAdlStatusCodes. SetClock raises InvalidOperationException for it.
 				System.Console.WriteLine("Unexpected number of performance levels\n");
 				statusCode								= -1;
 				return statusCode;

@@ -59,8 +59,9 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
                     return;
                 }
 
-                this.m_hotKeySettingChangeEvent += value;
+                // A watcher that can't be created or started throws here, before the handler is kept.
                 BeginNotification();
+                this.m_hotKeySettingChangeEvent += value;
             }
             remove
             {
@@ -72,10 +73,12 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
                     return;
                 }
 
-                // The watcher is stopped before the handler is detached, so no change event
-                // arrives while the handler is being removed.
-                TerminateNotification();
+                // The watcher is stopped once no handler is left.
                 this.m_hotKeySettingChangeEvent -= value;
+                if (this.m_hotKeySettingChangeEvent == null)
+                {
+                    TerminateNotification();
+                }
             }
         }
 
@@ -415,8 +418,8 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
             if (m_regKeyMgr == null)
                 return;
 
-            // Index 0 and indexes above MaxCount are ignored, both here and on write.
-            if (profileIndex == 0)
+            // Indexes below 1 and above MaxCount are ignored, both here and on write.
+            if (profileIndex <= 0)
                 return;
 
             if (profileIndex > this.MaxCount)
@@ -455,7 +458,7 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
                 return;
 
             // Indexes outside 1..MaxCount write nothing and raise no error.
-            if (profileIndex == 0)
+            if (profileIndex <= 0)
                 return;
 
             if (profileIndex > this.MaxCount)
@@ -510,9 +513,11 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
             string eventTime = string.Format("{0} The key {1}\\{2} changed", e.TIME_CREATED.ToLocalTime(), e.Hive, e.KeyPath);
             Console.WriteLine(eventTime);
 
-            if (this.m_hotKeySettingChangeEvent != null)
+            // The handler is read once, so a remove on another thread can't empty it before the call.
+            HotKeySettingChangedEventHandler handler = this.m_hotKeySettingChangeEvent;
+            if (handler != null)
             {
-                m_hotKeySettingChangeEvent(sender, e);
+                handler(sender, e);
             }
         }
 
@@ -525,15 +530,14 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
                 if (string.IsNullOrEmpty(subkeyPath))
                     return;
 
-                // Any failure while building or starting the watcher is swallowed, so subscribing
-                // never throws.
+                // A failure while building or starting the watcher is rethrown to the subscriber.
                 m_regWatcher = new RegistryWatcher(RegistryWatcher.SupportedHives[0], subkeyPath);
                 m_regWatcher.RegistryKeyChangeEvent += watcher_RegistryKeyChangeEvent;
                 m_regWatcher.Start();
             }
             catch
             {
-                //Exception handle by Customer Service.
+                throw;
             }
         }
 

@@ -53,8 +53,9 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
                     return;
                 }
 
-                this.m_temperatureUnitChanged += value;
+                // A watcher that can't be created or started throws here, before the handler is kept.
                 BeginNotification();
+                this.m_temperatureUnitChanged += value;
             }
             remove
             {
@@ -66,10 +67,14 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
                     return;
                 }
 
-                // The watcher is stopped but kept, so a later add restarts the same instance.
-                TerminateNotification();
-
                 this.m_temperatureUnitChanged -= value;
+
+                // The watcher is stopped once no handler is left, but kept, so a later add restarts
+                // the same instance.
+                if (this.m_temperatureUnitChanged == null)
+                {
+                    TerminateNotification();
+                }
             }
         }
 
@@ -147,6 +152,13 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
             if (disposing)
             {
                 TerminateNotification();
+
+                if (m_temperatureUnitWatcher != null)
+                {
+                    m_temperatureUnitWatcher.EventArrived -= HandleTemperatureUnitChangeEvent;
+                    m_temperatureUnitWatcher.Dispose();
+                    m_temperatureUnitWatcher = null;
+                }
             }
         }
 
@@ -327,7 +339,7 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
 
         /// <summary>
         /// Returns false and starts nothing when the temperature unit value is absent. The event
-        /// add ignores the result.
+        /// add ignores the result; an error creating or starting the watcher is rethrown.
         /// </summary>
         private bool BeginNotification()
         {
@@ -375,7 +387,7 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
             }
             catch
             {
-                bRet = false;
+                throw;
             }
 
             return bRet;
@@ -401,8 +413,10 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
 		 */
         private void HandleTemperatureUnitChangeEvent(object sender, EventArrivedEventArgs e)
         {
-            // With no handler attached the event is dropped without reading the registry.
-            if (m_temperatureUnitChanged == null)
+            // With no handler attached the event is dropped without reading the registry. The
+            // handler is read once, so a remove on another thread can't empty it before the call.
+            TemperatureUnitChangedEventHandler handler = m_temperatureUnitChanged;
+            if (handler == null)
                 return;
 
             TemperatureUnitChangedEventArg eventArg = new TemperatureUnitChangedEventArg();
@@ -417,7 +431,7 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
             {
                 eventArg.TemperatureUnit = "℉";
             }
-            m_temperatureUnitChanged(sender, eventArg);
+            handler(sender, eventArg);
         }
         
         #endregion

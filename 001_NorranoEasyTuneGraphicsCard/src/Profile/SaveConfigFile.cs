@@ -187,9 +187,10 @@ namespace Norrano.EasyTune.GraphicsCard.Profile
                 XmlSerializer x = new XmlSerializer(typeof(GraphicsCardConfigData));
                 // OpenOrCreate does not truncate. The earlier delete keeps a shorter new profile
                 // from leaving trailing bytes of the old file.
-                FileStream f = new FileStream(strFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read);
-                x.Serialize(f, newProfileData);
-                f.Close();
+                using (FileStream f = new FileStream(strFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read))
+                {
+                    x.Serialize(f, newProfileData);
+                }
             }
             catch
             {
