@@ -43,83 +43,84 @@ namespace Norrano.TaskScheduler
                 return bsuccess;
             }
 
-            tsservice = new TaskService();
-
-            //检查是否已存在~~
-            if (null != tsservice.GetTask(taskPath))
+            using (tsservice = new TaskService())
             {
-                bsuccess = true;
-                return bsuccess;
-            }
-
-            td = tsservice.NewTask();
-
-            //设置Desc~~
-            if (!string.IsNullOrEmpty(taskDescription) && !string.IsNullOrWhiteSpace(taskDescription))
-            {
-                td.RegistrationInfo.Description = taskDescription;
-            }
-            
-            //设置获得管理员权限~~
-            td.Principal.RunLevel = TaskRunLevel.Highest;
-
-            //如果开机过了再开机可以启动。如start-boot-startup,boot是create的task，当机器关机后且启动后，由于boot trigger过了，不会再被启动；这样设置是可以的
-            td.Settings.StartWhenAvailable = true;
-
-            //触发~~
-            if (bRunAtStartup)
-            {
-                // Only an exactly zero delay gives a trigger with no Delay; any other value,
-                // negative included, is set as the boot delay. For example,
-                // TimeSpan.FromMinutes(2) starts the program two minutes after boot.
-                if (defaultTimeSpan.CompareTo(delayTask) == 0)
+                //检查是否已存在~~
+                if (null != tsservice.GetTask(taskPath))
                 {
-                    td.Triggers.Add(new BootTrigger() ); //如传入的是0，则立即生效
+                    bsuccess = true;
+                    return bsuccess;
+                }
+
+                td = tsservice.NewTask();
+
+                //设置Desc~~
+                if (!string.IsNullOrEmpty(taskDescription) && !string.IsNullOrWhiteSpace(taskDescription))
+                {
+                    td.RegistrationInfo.Description = taskDescription;
+                }
+            
+                //设置获得管理员权限~~
+                td.Principal.RunLevel = TaskRunLevel.Highest;
+
+                //如果开机过了再开机可以启动。如start-boot-startup,boot是create的task，当机器关机后且启动后，由于boot trigger过了，不会再被启动；这样设置是可以的
+                td.Settings.StartWhenAvailable = true;
+
+                //触发~~
+                if (bRunAtStartup)
+                {
+                    // Only an exactly zero delay gives a trigger with no Delay; any other value,
+                    // negative included, is set as the boot delay. For example,
+                    // TimeSpan.FromMinutes(2) starts the program two minutes after boot.
+                    if (defaultTimeSpan.CompareTo(delayTask) == 0)
+                    {
+                        td.Triggers.Add(new BootTrigger() ); //如传入的是0，则立即生效
+                    }
+                    else
+                    {
+                        td.Triggers.Add(new BootTrigger
+                        {
+                            Delay = delayTask
+                        });
+                    }
                 }
                 else
                 {
-                    td.Triggers.Add(new BootTrigger
+                    //loginui一出来service manager就启动的太快了  所以设置时间
+                    if (defaultTimeSpan.CompareTo(delayTask) == 0)
                     {
-                        Delay = delayTask
-                    });
+                        td.Triggers.Add(new LogonTrigger());
+                    }
+                    else
+                    {
+                        // Unlike the boot branch, any nonzero delay becomes a fixed 30 seconds here;
+                        // the delayTask value itself is never applied to the logon trigger.
+                        td.Triggers.Add(new LogonTrigger
+                        {
+                            Delay = TimeSpan.FromSeconds(30)
+                        });
+                    }
                 }
-            }
-            else
-            {
-                //loginui一出来service manager就启动的太快了  所以设置时间
-                if (defaultTimeSpan.CompareTo(delayTask) == 0)
+
+                // A blank argument string is passed as null so the action has no arguments rather than
+                // whitespace ones.
+                if (!string.IsNullOrEmpty(startProgramArgument) && !string.IsNullOrWhiteSpace(startProgramArgument))
                 {
-                    td.Triggers.Add(new LogonTrigger());
+                    td.Actions.Add(new ExecAction(startProgram, startProgramArgument, null));
                 }
                 else
                 {
-                    // Unlike the boot branch, any nonzero delay becomes a fixed 30 seconds here;
-                    // the delayTask value itself is never applied to the logon trigger.
-                    td.Triggers.Add(new LogonTrigger
-                    {
-                        Delay = TimeSpan.FromSeconds(30)
-                    });
+                    td.Actions.Add(new ExecAction(startProgram, null, null));
                 }
-            }
-
-            // A blank argument string is passed as null so the action has no arguments rather than
-            // whitespace ones.
-            if (!string.IsNullOrEmpty(startProgramArgument) && !string.IsNullOrWhiteSpace(startProgramArgument))
-            {
-                td.Actions.Add(new ExecAction(startProgram, startProgramArgument, null));
-            }
-            else
-            {
-                td.Actions.Add(new ExecAction(startProgram, null, null));
-            }
             
 
-            //根目录新建任务~~
-            tsservice.RootFolder.RegisterTaskDefinition(taskPath, td);
+                //根目录新建任务~~
+                tsservice.RootFolder.RegisterTaskDefinition(taskPath, td);
 
-            // Success is judged by reading the task back; a failing RegisterTaskDefinition throws
-            // out of this method rather than returning false.
-            bsuccess = (null != tsservice.GetTask(taskPath));
+                // Success is judged by reading the task back; a failing RegisterTaskDefinition throws
+                // out of this method rather than returning false.
+                bsuccess = (null != tsservice.GetTask(taskPath));
+            }
 
             return bsuccess;
         }
@@ -146,18 +147,21 @@ namespace Norrano.TaskScheduler
                 return bSuccess;
             }
 
-            task = new TaskService().GetTask(taskPath);
-            if (null == task)
+            using (TaskService tsservice = new TaskService())
+            using (task = tsservice.GetTask(taskPath))
             {
-                return bSuccess;
-            }
+                if (null == task)
+                {
+                    return bSuccess;
+                }
 
-            bSuccess = true;
-            // Success means the task ends in the requested state; the property is written only
-            // when the state differs.
-            if (task.Enabled != bEnable)
-            {
-                task.Enabled = bEnable;
+                bSuccess = true;
+                // Success means the task ends in the requested state; the property is written only
+                // when the state differs.
+                if (task.Enabled != bEnable)
+                {
+                    task.Enabled = bEnable;
+                }
             }
             return bSuccess;
         }
@@ -182,15 +186,18 @@ namespace Norrano.TaskScheduler
                 return bEnabled;
             }
 
-            task = new TaskService().GetTask(taskPath);
-            if (null == task)
+            using (TaskService tsservice = new TaskService())
+            using (task = tsservice.GetTask(taskPath))
             {
-                return bEnabled;
-            }
+                if (null == task)
+                {
+                    return bEnabled;
+                }
 
-            // A missing task and a disabled one both give false, so callers cannot tell them apart
-            // from this result.
-            bEnabled = task.Enabled;
+                // A missing task and a disabled one both give false, so callers cannot tell them apart
+                // from this result.
+                bEnabled = task.Enabled;
+            }
             return bEnabled;
         }
 
@@ -205,14 +212,16 @@ namespace Norrano.TaskScheduler
                 return;
             }
 
-            TaskService ts = new TaskService();
-            // Deleting a path that has no task is a silent no-op.
-            if (null == ts.GetTask(taskPath))
+            using (TaskService ts = new TaskService())
             {
-                return;
-            }
+                // Deleting a path that has no task is a silent no-op.
+                if (null == ts.GetTask(taskPath))
+                {
+                    return;
+                }
             
-            ts.RootFolder.DeleteTask(taskPath, true);
+                ts.RootFolder.DeleteTask(taskPath, true);
+            }
         }
 
         /// <summary>
@@ -229,7 +238,11 @@ namespace Norrano.TaskScheduler
                 return bExist;
             }
 
-            bExist = (null != new TaskService().GetTask(taskPath));
+            using (TaskService tsservice = new TaskService())
+            using (Task task = tsservice.GetTask(taskPath))
+            {
+                bExist = (null != task);
+            }
             return bExist;
         }
     }

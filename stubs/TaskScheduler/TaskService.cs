@@ -11,7 +11,7 @@ namespace Microsoft.Win32.TaskScheduler
     /// <summary>
     /// The connection to the scheduler; every instance sees the same tasks.
     /// </summary>
-    public class TaskService
+    public class TaskService : IDisposable
     {
         #region Member Method
         /// <summary>
@@ -28,6 +28,13 @@ namespace Microsoft.Win32.TaskScheduler
         public TaskDefinition NewTask()
         {
             return new TaskDefinition();
+        }
+
+        /// <summary>
+        /// The tasks live in the process, so there is no connection to release.
+        /// </summary>
+        public void Dispose()
+        {
         }
         #endregion
 
@@ -80,7 +87,7 @@ namespace Microsoft.Win32.TaskScheduler
     /// <summary>
     /// A registered task.
     /// </summary>
-    public class Task
+    public class Task : IDisposable
     {
         #region Member Variables
         private readonly TaskDefinition m_definition;
@@ -90,6 +97,13 @@ namespace Microsoft.Win32.TaskScheduler
         internal Task(TaskDefinition definition)
         {
             m_definition = definition;
+        }
+
+        /// <summary>
+        /// The task stays registered; this object holds nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
         }
 
         #region Member Properties
