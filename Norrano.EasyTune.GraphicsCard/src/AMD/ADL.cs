@@ -3,11 +3,6 @@ using System.Runtime.InteropServices;
 
 namespace Norrano.EasyTune.GraphicsCard.AMD
 {
-    internal enum ADL_STATUS : int
-    {
-        ADL_OK = 0,
-    }
-
     /// <summary>
     /// The ADL result codes the callers compare against.
     /// </summary>

@@ -16,7 +16,7 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
             // stays false and later calls return early.
             status = ADL.ADL_Main_Control_Create(1);
 
-            if (status != (int)ADL_STATUS.ADL_OK)
+            if (status != ADL.ADL_OK)
             {
                 return;
             }
@@ -27,12 +27,11 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
         public bool Supported { get; set; }
 
         /// <summary>
-        /// Returns 0 when unsupported, because ADL_OK is used as the initial result; otherwise
-        /// returns the number of distinct cards after filtering.
+        /// Returns 0 when unsupported; otherwise returns the number of distinct cards after filtering.
         /// </summary>
         public int GetGraphicsCardCount()
         {
-            int result = ADL.ADL_OK;
+            int result = 0;
 
             if (Supported == false)
             {
@@ -74,7 +73,7 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
         {
             int status = ADL.ADL_OK;
             int numberOfAdapters = 0;
-            int isActive = (int)ADL_STATUS.ADL_OK;
+            int isActive = 0;
             bool findGraphicsCard = false;
             int outOverdriveSupported = 0;
             int outOverdriveEnabled = 0;
@@ -99,7 +98,7 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
             {
                 status = ADL.ADL_Adapter_NumberOfAdapters_Get(ref numberOfAdapters);
 
-                if (status != (int)ADL_STATUS.ADL_OK)
+                if (status != ADL.ADL_OK)
                 {
                     return;
                 }
@@ -113,7 +112,7 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 
                 status = ADL.ADL_Adapter_AdapterInfo_Get(adlAdapterInfos);
 
-                if (status != (int)ADL_STATUS.ADL_OK)
+                if (status != ADL.ADL_OK)
                 {
                     return;
                 }
@@ -129,8 +128,8 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 
                     if (bAmdAdapterOnly)
                     {
-                        // 0x1002 is the PCI vendor ID assigned to AMD.
-                        if (adlAdapterInfos[index].VendorID != 0x1002)
+                        // GraphicsHardwareVendor.ATI is 0x1002, the PCI vendor ID assigned to AMD.
+                        if (adlAdapterInfos[index].VendorID != (int)GraphicsHardwareVendor.ATI)
                         {
                             continue;
                         }
@@ -139,7 +138,7 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 
                     status = ADL.ADL_Adapter_Active_Get(adlAdapterInfos[index].AdapterIndex, out isActive);
 
-                    if (status != (int)ADL_STATUS.ADL_OK)
+                    if (status != ADL.ADL_OK)
                     {
                         continue;
                     }
@@ -152,7 +151,7 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 
                     status = ADL.ADL_Overdrive_Caps(adlAdapterInfos[index].AdapterIndex, ref outOverdriveSupported, ref outOverdriveEnabled, ref outOverdriveVersion);
 
-                    if (status != (int)ADL_STATUS.ADL_OK)
+                    if (status != ADL.ADL_OK)
                     {
                         continue;
                     }
@@ -163,11 +162,11 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
                     }
                     int adlID = 0;
                     status = ADL.ADL_Adapter_ID_Get(adlAdapterInfos[index].AdapterIndex, out adlID);
-                    if (status != (int)ADL_STATUS.ADL_OK)
+                    if (status != ADL.ADL_OK)
                     {
-                        // A status of -8 is accepted here like success, so such adapters stay in
-                        // the list; any other failure skips the adapter.
-                        if (status != -8)
+                        // ADL_ERR_NOT_SUPPORTED is accepted here like success, so such adapters
+                        // stay in the list; any other failure skips the adapter.
+                        if (status != AmdAdlStatusCodes.ADL_ERR_NOT_SUPPORTED)
                         {
                             continue;
                         }
@@ -186,11 +185,7 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 
                     if (!findGraphicsCard)
                     {
-                        ADLAdapterInfo adapterInfo = new ADLAdapterInfo();
-
-                        adapterInfo = adlAdapterInfos[index];
-
-                        pADLAdapterInfos.Add(adapterInfo);
+                        pADLAdapterInfos.Add(adlAdapterInfos[index]);
                     }
                 }
 
