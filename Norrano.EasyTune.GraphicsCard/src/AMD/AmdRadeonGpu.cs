@@ -2120,7 +2120,7 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 				return statusCode;
 			}
 
-			pFanSpeed									= (float)fanSpeedValue.FanSpeed;
+			pFanSpeed									= fanSpeedValue.FanSpeed;
 
 			if (1 == (fanSpeedInfo.Flags & 1))
 			{
@@ -2738,10 +2738,6 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 
 			int												currentTemperature										= 0;
 
-			float											temperatureRaw											= 0.00f;
-
-			float											temperatureFactor										= 0.00f;
-
 			float											temperatureResult										= 0.00f;
 
 			#endregion
@@ -2762,14 +2758,12 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 				return statusCode;
 			}
 
-			temperatureRaw								= Convert.ToSingle(currentTemperature);
-			temperatureFactor							= 0.001f;
-			temperatureResult							= temperatureFactor * temperatureRaw;
+			temperatureResult							= 0.001f * currentTemperature;
 
 			// The result is rounded to two decimals, with halves away from zero. For example, a
 			// reading of 65437 gives 65.437, which becomes 65.44.
-			pCurrentTemperature							= Convert.ToSingle(Math.Round(	(Double)temperatureResult,
-																						(Int32)2,
+			pCurrentTemperature							= Convert.ToSingle(Math.Round(	temperatureResult,
+																						2,
 																						MidpointRounding.AwayFromZero));
 			
 			return statusCode;
@@ -2916,10 +2910,10 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 				return statusCode;
 			}
 
-			pCurrentFanSpeed							= (true == bSpeedTypeRpm) ? Convert.ToInt32(currentFanSpeed.iFanSpeedRPM) : Convert.ToInt32(currentFanSpeed.iFanSpeedPercent);
+			pCurrentFanSpeed							= (true == bSpeedTypeRpm) ? currentFanSpeed.iFanSpeedRPM : currentFanSpeed.iFanSpeedPercent;
 
 			// User exclusive flag (0x100).
-			fanCtrlFlag									= (int)currentFanSpeed.iSpeedType & 256;
+			fanCtrlFlag									= currentFanSpeed.iSpeedType & 256;
 			pbFanSpeedUserDefined						= ( 0 != fanCtrlFlag) ? true : false;
 
 			return statusCode;
@@ -2966,18 +2960,18 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 			// The RPM bit is tested before the percent bit, so a speed type carrying both reports
 			// RPM. UserDefined is reported only when neither unit bit is set, and then with speed
 			// 0. For example, 3 gives RPM, 257 gives Percent, and 256 gives UserDefined.
-			if ( 2 == ((int)fanSpeedInfo.iSpeedType & 2))
+			if ( 2 == (fanSpeedInfo.iSpeedType & 2))
 			{
 				pFanSpeedType							= FanSpeedType.RPM;
 				pFanSpeed								= fanSpeedInfo.iFanSpeedRPM;
 			}
 			
-			else if (1 == ((int)fanSpeedInfo.iSpeedType & 1))
+			else if (1 == (fanSpeedInfo.iSpeedType & 1))
 			{
 				pFanSpeedType							= FanSpeedType.Percent;
 				pFanSpeed								= fanSpeedInfo.iFanSpeedPercent;
 			}
-			else if (256 == ((int)fanSpeedInfo.iSpeedType & 256))
+			else if (256 == (fanSpeedInfo.iSpeedType & 256))
 			{
 				pFanSpeedType							= FanSpeedType.UserDefined;
 				pFanSpeed								= 0;
