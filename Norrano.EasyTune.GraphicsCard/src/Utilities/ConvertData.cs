@@ -72,10 +72,9 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
             destinationData.Range.Step = parameterStep;
             // Values are appended, and Parameters is never cleared here, so a reused destination
             // keeps its earlier entries.
-            foreach (float paramterValue in parameters)
+            foreach (float parameterValue in parameters)
             {
-                float paramter = (float)paramterValue;
-                destinationData.Parameters.Add(paramter);
+                destinationData.Parameters.Add(parameterValue);
             }
         }
 
@@ -113,10 +112,9 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
             destinationData.Range.Maximum = parameterMaximum;
             destinationData.Range.Minimum = parameterMinimum;
             destinationData.Range.Step = parameterStep;
-            foreach (float paramterValue in parameters)
+            foreach (float parameterValue in parameters)
             {
-                float paramter = (float)paramterValue;
-                destinationData.Parameters.Add(paramter);
+                destinationData.Parameters.Add(parameterValue);
             }
         }
 
@@ -146,10 +144,9 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
 
             List<float> parameters = new List<float>();
             TranslateParameters(destinationData.Range.Minimum, destinationData.Range.Maximum, destinationData.Range.Step, ref parameters);
-            foreach (float paramterValue in parameters)
+            foreach (float parameterValue in parameters)
             {
-                float paramter = (float)paramterValue;
-                destinationData.Parameters.Add(paramter);
+                destinationData.Parameters.Add(parameterValue);
             }
         }
 
@@ -178,10 +175,9 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
 
             List<float> parameters = new List<float>();
             TranslateParameters(destinationData.Range.Minimum, destinationData.Range.Maximum, destinationData.Range.Step, ref parameters);
-            foreach (float paramterValue in parameters)
+            foreach (float parameterValue in parameters)
             {
-                float paramter = (float)paramterValue;
-                destinationData.Parameters.Add(paramter);
+                destinationData.Parameters.Add(parameterValue);
             }
         }
 
@@ -213,11 +209,11 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
             }
             else
             {
-                destinationData.DefaultValue = Convert.ToSingle(ConvertTemperature.ToFahrenheit((double)sourceData.Default));
-                destinationData.CurrentValue = Convert.ToSingle(ConvertTemperature.ToFahrenheit((double)sourceData.Current));
+                destinationData.DefaultValue = Convert.ToSingle(ConvertTemperature.ToFahrenheit(sourceData.Default));
+                destinationData.CurrentValue = Convert.ToSingle(ConvertTemperature.ToFahrenheit(sourceData.Current));
                 destinationData.ActiveValue = destinationData.CurrentValue;
-                destinationData.Range.Maximum = Convert.ToSingle(ConvertTemperature.ToFahrenheit((double)sourceData.Maximum));
-                destinationData.Range.Minimum = Convert.ToSingle(ConvertTemperature.ToFahrenheit((double)sourceData.Minimum));
+                destinationData.Range.Maximum = Convert.ToSingle(ConvertTemperature.ToFahrenheit(sourceData.Maximum));
+                destinationData.Range.Minimum = Convert.ToSingle(ConvertTemperature.ToFahrenheit(sourceData.Minimum));
                 // The step is a fixed 5 °F rather than a conversion of the Celsius step. For
                 // example, 60–90 °C becomes 140–194 °F, giving 140, 145 … 190.
                 destinationData.Range.Step = 5;
@@ -227,10 +223,9 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
             // The list is built from the converted range, so its entries are in the same unit as
             // the values shown.
             TranslateParameters(destinationData.Range.Minimum, destinationData.Range.Maximum, destinationData.Range.Step, ref parameters);
-            foreach (float paramterValue in parameters)
+            foreach (float parameterValue in parameters)
             {
-                float paramter = (float)paramterValue;
-                destinationData.Parameters.Add(paramter);
+                destinationData.Parameters.Add(parameterValue);
             }
         }
 
@@ -275,10 +270,9 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
             // The list is built from the same source limits that were just copied into Range, so
             // the two stay consistent.
             TranslateParameters(sourceData.EngineClock.Minimum, sourceData.EngineClock.Maximum, sourceData.EngineClock.Step, ref parameters);
-            foreach (float paramterValue in parameters)
+            foreach (float parameterValue in parameters)
             {
-                float paramter = (float)paramterValue;
-                destinationData.Parameters.Add(paramter);
+                destinationData.Parameters.Add(parameterValue);
             }
         }
 
@@ -312,10 +306,9 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
 
             List<float> parameters = new List<float>();
             TranslateParameters(sourceData.MemoryClock.Minimum, sourceData.MemoryClock.Maximum, sourceData.MemoryClock.Step, ref parameters);
-            foreach (float paramterValue in parameters)
+            foreach (float parameterValue in parameters)
             {
-                float paramter = (float)paramterValue;
-                destinationData.Parameters.Add(paramter);
+                destinationData.Parameters.Add(parameterValue);
             }
         }
 

@@ -11,9 +11,6 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
         public static int ToSavingFormat(float sourceValue, float precision)
         {
             int savingValue = 0;
-            float inputValue = 0.0f;
-            float inputPrecision = 0.0f;
-            float differenceValue = 0.0f;
 
             if (0 == sourceValue)
             {
@@ -27,11 +24,7 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
                 return savingValue;
             }            
 
-            inputValue = sourceValue;
-            inputPrecision = precision;
-
-            differenceValue = inputValue * inputPrecision;
-            savingValue = Convert.ToInt32(differenceValue);
+            savingValue = Convert.ToInt32(sourceValue * precision);
 
             return savingValue;
         }
@@ -42,8 +35,6 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
         /// </summary>
         public static float ToDisplayFormat(float sourceValue, float precision)
         {
-            float inputValue = 0;
-            float inputPrecision = 0;
             float returnValue = 0.0f;
 
             if (0 == sourceValue)
@@ -58,10 +49,7 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
                 return returnValue;
             }            
 
-            inputValue = sourceValue;
-            inputPrecision = precision;
-
-            returnValue = inputValue / inputPrecision;
+            returnValue = sourceValue / precision;
 
             return returnValue;
         }

@@ -40,8 +40,7 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
         /// </summary>
         public static double ToFahrenheit(double celsius)
         {
-            double convertFahrenheit = (1.8 * celsius) + 32;
-            return convertFahrenheit;
+            return (1.8 * celsius) + 32;
         }
 
         /// <summary>
@@ -49,8 +48,7 @@ namespace Norrano.EasyTune.GraphicsCard.Utilities
         /// </summary>
         public static double ConvertFahrenheitToCelsius(double fahrenheit)
         {
-            double convertCelsius = (5.0 / 9.0) * (fahrenheit - 32);
-            return convertCelsius;
+            return (5.0 / 9.0) * (fahrenheit - 32);
         }
 
     }
