@@ -133,12 +133,12 @@ namespace Norrano.EasyTune.GraphicsCard.Collections
                 }
                 // The index counts from head, the oldest item, and wraps around the end of the
                 // array. For example, with length 8, head 6 and index 3, the slot is 1.
-                int value = head + index;
-                if (value >= array.Length)
+                int slot = head + index;
+                if (slot >= array.Length)
                 {
-                    value -= array.Length;
+                    slot -= array.Length;
                 }
-                return array[value];
+                return array[slot];
             }
 
             set
@@ -147,12 +147,12 @@ namespace Norrano.EasyTune.GraphicsCard.Collections
                 {
                     throw new IndexOutOfRangeException();
                 }
-                int value2 = head + index;
-                if (value2 >= array.Length)
+                int slot = head + index;
+                if (slot >= array.Length)
                 {
-                    value2 -= array.Length;
+                    slot -= array.Length;
                 }
-                array[value2] = value;
+                array[slot] = value;
             }
         }
 

@@ -184,12 +184,12 @@ namespace Norrano.EasyTune.GraphicsCard.Profile
 
             try
             {
-                XmlSerializer x = new XmlSerializer(typeof(GraphicsCardConfigData));
+                XmlSerializer serializer = new XmlSerializer(typeof(GraphicsCardConfigData));
                 // OpenOrCreate does not truncate. The earlier delete keeps a shorter new profile
                 // from leaving trailing bytes of the old file.
-                using (FileStream f = new FileStream(strFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read))
+                using (FileStream fileStream = new FileStream(strFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read))
                 {
-                    x.Serialize(f, newProfileData);
+                    serializer.Serialize(fileStream, newProfileData);
                 }
             }
             catch
@@ -214,12 +214,12 @@ namespace Norrano.EasyTune.GraphicsCard.Profile
 
             try
             {
-                XmlSerializer x = new XmlSerializer(typeof(GraphicsCardConfigData));
+                XmlSerializer serializer = new XmlSerializer(typeof(GraphicsCardConfigData));
                 using (StreamReader streamReader = new StreamReader(fileName))
                 {
                     // The whole object is replaced with a new instance. Errors in the XML
                     // propagate to the caller.
-                    newProfileData = (GraphicsCardConfigData)x.Deserialize(streamReader);
+                    newProfileData = (GraphicsCardConfigData)serializer.Deserialize(streamReader);
                 }
             }
             catch
