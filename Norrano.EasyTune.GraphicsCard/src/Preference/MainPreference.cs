@@ -240,7 +240,7 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
 		 */
         private void EnableFeature(MainPreferenceFeature option, bool bEnable)
         {
-            uint uValue = 0;
+            uint uValue = DISABLE_FLAG;
 
             if (m_regKeyMgr == null)
                 return;
@@ -249,7 +249,7 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
             {
                 if (bEnable)
                 {
-                    uValue = 1;
+                    uValue = ENABLE_FLAG;
                 }
 
                 // The enum member name is the registry value name, e.g. "vTunerAutoStart", so
@@ -273,7 +273,7 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
         private bool CheckEnableFeature(MainPreferenceFeature option)
         {
             bool bEnable = false;
-            uint uValue = 0;
+            uint uValue = DISABLE_FLAG;
             string valueName = string.Empty;
 
             if (m_regKeyMgr == null)
@@ -296,7 +296,7 @@ namespace Norrano.EasyTune.GraphicsCard.Preference
 
                 m_regKeyMgr.ReadDwordValue(this.HiveMemberName, this.Subkey, valueName, out uValue);
                 // Only exactly 1 counts as enabled.
-                bEnable = (uValue == 1) ? true : false;
+                bEnable = (uValue == ENABLE_FLAG) ? true : false;
             }
             catch 
             {
