@@ -29,10 +29,9 @@ namespace gpuinit
                 return;
             }
 
-            // The variable is reused; from here it holds the tuning application's path.
-            gpuroPath = Path.Combine(currentRunPath, "vTuner.exe");
+            string vTunerPath = Path.Combine(currentRunPath, "vTuner.exe");
             ProcessStartInfo startInfo = new ProcessStartInfo();
-            startInfo.FileName = gpuroPath;
+            startInfo.FileName = vTunerPath;
             startInfo.CreateNoWindow = true;
             startInfo.UseShellExecute = true;
             startInfo.WindowStyle = ProcessWindowStyle.Normal;
