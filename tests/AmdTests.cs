@@ -10,10 +10,10 @@ using Xunit;
 namespace Norrano.Tests
 {
     /// <summary>
-    /// AMD jobs on the ADL and port-I/O stand-ins. The ADL stand-in lists five adapters: the
+    /// AMD card features on the ADL and port-I/O stand-ins. The ADL stand-in lists five adapters: the
     /// Overdrive 5 card (bus 3) at indices 0 and 1, a non-AMD adapter at 2, and the Overdrive 6
     /// card (bus 4) at 3 and 4. Card 0 below is the Overdrive 5 card, card 1 the Overdrive 6
-    /// card; the theories run every job on both, so a job sent to the wrong Overdrive version
+    /// card; the theories run every feature on both, so a call sent to the wrong Overdrive version
     /// reads nothing back. Tests that change a card put its defaults back.
     /// </summary>
     public class AmdTests

@@ -1,5 +1,5 @@
 /*
- * Stand-in for the NVIDIA native library "IxtelioGpuLib" that the 001 library binds through
+ * Stand-in for the NVIDIA native library "IxtelioGpuLib" that the GPU library binds through
  * Nvidia/NvApiWrapper.cs (IxtelioGpuLib.so on Unix). It exports the 31 entry points with the
  * wrapper's signatures (Cdecl) and simulates two NVIDIA cards, each with its own state. The set
  * calls change that state, the get calls read it back, and a refused call returns a nonzero

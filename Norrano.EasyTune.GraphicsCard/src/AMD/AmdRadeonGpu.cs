@@ -940,11 +940,11 @@ namespace Norrano.EasyTune.GraphicsCard.AMD
 
 				GraphicsParameterRange						engineClockRange						= new GraphicsParameterRange();
 				GraphicsParameterRange						memoryClockRange						= new GraphicsParameterRange();
-				GraphicsParameterRange						vddcMemory								= new GraphicsParameterRange();
+				GraphicsParameterRange						vddcRange								= new GraphicsParameterRange();
 
 				statusCode									= this.RetrieveODParameters(	ref engineClockRange, 
 																							ref memoryClockRange, 
-																							ref vddcMemory);
+																							ref vddcRange);
 
 				// On failure the ODClockInfo limits stay, rather than the zeroed ranges.
 				if (AmdAdlStatusCodes.ADL_OK != statusCode)
